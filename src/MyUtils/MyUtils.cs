@@ -48,4 +48,60 @@ namespace MyUtils
 			return 0.5f * (1f - (float)Math.Cos (2 * Math.PI * i / (N)));
 		}
 	}
+
+	/// <summary>
+	/// In-place radix-2 complex FFT of 2^logN points. The forward transform is unscaled; the
+	/// inverse divides by the point count, so the two undo each other.
+	/// </summary>
+	public class FFT2
+	{
+		readonly int N;
+
+		public FFT2 (int logN)
+		{
+			N = 1 << logN;
+		}
+
+		public void run (ref double[] re, ref double[] im, bool inverse)
+		{
+			// Bit-reversed order first, so the butterflies below can work in place.
+			for (int i = 1, j = 0; i < N; i++) {
+				int bit = N >> 1;
+				for (; (j & bit) != 0; bit >>= 1)
+					j ^= bit;
+				j |= bit;
+				if (i < j) {
+					double t = re [i];
+					re [i] = re [j];
+					re [j] = t;
+					t = im [i];
+					im [i] = im [j];
+					im [j] = t;
+				}
+			}
+			double sign = inverse ? 1 : -1;
+			for (int len = 2; len <= N; len <<= 1) {
+				int half = len / 2;
+				for (int k = 0; k < half; k++) {
+					double wr = Math.Cos (sign * 2 * Math.PI * k / len);
+					double wi = Math.Sin (sign * 2 * Math.PI * k / len);
+					for (int a = k; a < N; a += len) {
+						int b = a + half;
+						double xr = re [b] * wr - im [b] * wi;
+						double xi = re [b] * wi + im [b] * wr;
+						re [b] = re [a] - xr;
+						im [b] = im [a] - xi;
+						re [a] += xr;
+						im [a] += xi;
+					}
+				}
+			}
+			if (inverse) {
+				for (int i = 0; i < N; i++) {
+					re [i] /= N;
+					im [i] /= N;
+				}
+			}
+		}
+	}
 }

@@ -46,7 +46,7 @@ namespace VibrationIso2631
 		{
 			return Iso2631.Q6 * Math.Sqrt (
 				(Math.Pow (f, 4) * Iso2631.Q5 * Iso2631.Q5 - 2 * Iso2631.Q5 * Iso2631.Q5 * f * f * f5 * f5 + Math.Pow (f5, 4) * Iso2631.Q5 * Iso2631.Q5 + f * f * f5 * f5) /
-					(Math.Pow (f, 4) * Iso2631.Q6 * Iso2631.Q6 - 2 * Iso2631.Q6 * Iso2631.Q6 * f * f * f6 * f6 + f * f * f6 * f6 + Math.Pow (f6, 4) + Iso2631.Q6 * Iso2631.Q6)) / Iso2631.Q5;
+					(Math.Pow (f, 4) * Iso2631.Q6 * Iso2631.Q6 - 2 * Iso2631.Q6 * Iso2631.Q6 * f * f * f6 * f6 + f * f * f6 * f6 + Math.Pow (f6, 4) * Iso2631.Q6 * Iso2631.Q6)) / Iso2631.Q5;
 		}
 
 		static double fHtwd (double f)
@@ -71,7 +71,8 @@ namespace VibrationIso2631
 			double accum = 0.0;
 			double df = 1 / fs * spec.Length * 2;
 			foreach (var item in spec) {
-				double a = Iso2631.fWmax (fs);
+				// Each bin is weighted at its own frequency; the bin spacing is fs/Nfft.
+				double a = Iso2631.fWmax (idx * fs / (2 * spec.Length));
 				// accum^4 always equals the running sum of the weighted fourth powers. Taking the
 				// fourth root at each step keeps the result in dose-value units.
 				accum = Math.Pow (

@@ -9,16 +9,162 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using MyFileSystemProcs;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using OxyPlot.Xamarin.Android;
-using Android.Gms.Ads;
-using Android.Text;
-using Android.Text.Method;
 
 namespace nsMotionSensor
 {
+	/// <summary>
+	/// The main screen: starts and binds the sensor service, charts its raw samples, spectrum and
+	/// VDV over time, and opens the dialogs from the options menu.
+	/// </summary>
+	[Activity (Label = "Motion Sensor", MainLauncher = true, Icon = "@drawable/ic_stat")]
+	public class MySensorMainActivity : Activity, IDialogInterfaceOnDismissListener
+	{
+		string tag = "MySensorMainActivity";
+
+		PlotModel rawModel, specModel, vdvModel;
+		LineSeries sRawx = new LineSeries ();
+		LineSeries sRawy = new LineSeries ();
+		LineSeries sRawz = new LineSeries ();
+		LineSeries sSpec = new LineSeries ();
+		LineSeries sVDV = new LineSeries ();
+
+		System.Timers.Timer chartTimer;
+
+		protected override void OnCreate (Bundle savedInstanceState)
+		{
+			base.OnCreate (savedInstanceState);
+			SetContentView (Resource.Layout.Main);
+			MyApp.MyAppAct = this;
+
+			var metrics = Resources.DisplayMetrics;
+			MyApp.ScreenWidth = metrics.WidthPixels;
+			MyApp.ScreenHeight = metrics.HeightPixels;
+			MyApp.aWidth = metrics.WidthPixels;
+			MyApp.aHeight = (int)(metrics.WidthPixels / MyApp.gratio);
+			MyApp.TitleFontSize = 6 * metrics.Density;
+			MyApp.TitleFontSize_Xaxis = 5 * metrics.Density;
+			MyApp.TitleFontSize_Yaxis = 5 * metrics.Density;
+			MyApp.appAxisTitleDistance = 3 * metrics.Density;
+
+			// CalibrationFragment.savePref stores the noise as text.
+			string noise = PreferenceManager.GetDefaultSharedPreferences (this).GetString (GetString (Resource.String.PREF_MAX_NOISE), null);
+			if (noise != null) {
+				MyApp.noise = float.Parse (noise);
+			}
+
+			string dbPath = new MyFile (this).getPathfileName (MyApp.dbFileName);
+			if (dbPath != null) {
+				MyApp.dbconn = new Database (dbPath);
+			} else {
+				Toast.MakeText (this, "External storage not available", ToastLength.Long).Show ();
+			}
+
+			// The service is bound before any dialog can open: the dialogs fetch it from the binder.
+			StartService (new Intent (this, typeof(MySensorService)));
+			MyApp.MyAppServiceConnection = new ServiceConnection ();
+			BindService (new Intent (this, typeof(MySensorService)), MyApp.MyAppServiceConnection, Bind.AutoCreate);
+
+			rawModel = addChart (Resource.Id.id_framelayout_raw, "Linear Acceleration", "Sample", "m/s^2", sRawx, sRawy, sRawz);
+			specModel = addChart (Resource.Id.id_framelayout_spec, "Spectrum", "Frequency, Hz", "m/s^2", sSpec);
+			vdvModel = addChart (Resource.Id.id_framelayout_vdv, "VDV", "Elapsed Time, Min", "VDV (m/s^1.75)", sVDV);
+
+			chartTimer = new System.Timers.Timer (MyApp.chartUpdateTime);
+			chartTimer.Elapsed += OnChartTimedEvent;
+			chartTimer.AutoReset = true;
+			chartTimer.Enabled = true;
+		}
+
+		PlotModel addChart (int frameId, string title, string xTitle, string yTitle, params LineSeries[] series)
+		{
+			var plotModel = new PlotModel {
+				Title = title,
+				TitleHorizontalAlignment = TitleHorizontalAlignment.CenteredWithinPlotArea,
+				TitleFontSize = MyApp.TitleFontSize
+			};
+			plotModel.Axes.Add (new LinearAxis () {
+				Position = AxisPosition.Bottom,
+				TitleFontSize = MyApp.TitleFontSize_Xaxis,
+				Title = xTitle,
+			});
+			plotModel.Axes.Add (new LinearAxis () {
+				Position = AxisPosition.Left,
+				TitleFontSize = MyApp.TitleFontSize_Yaxis,
+				Title = yTitle,
+				AxisTitleDistance = MyApp.appAxisTitleDistance,
+			});
+			foreach (var s in series) {
+				plotModel.Series.Add (s);
+			}
+
+			var plotView = new PlotView (this);
+			plotView.ActualController.UnbindAll ();
+			plotView.Model = plotModel;
+			FindViewById<FrameLayout> (frameId).AddView (plotView);
+			return plotModel;
+		}
+
+		void OnChartTimedEvent (object sender, System.Timers.ElapsedEventArgs e)
+		{
+			MySensorService s = MyApp.MyAppServiceConnection.Binder.GetService ();
+			RunOnUiThread (() => {
+				sRawx.ItemsSource = s.rawx;
+				sRawy.ItemsSource = s.rawy;
+				sRawz.ItemsSource = s.rawz;
+				sSpec.ItemsSource = s.mMagx;
+				// Held in Points rather than ItemsSource, since the export writes the series' Points.
+				sVDV.Points.Clear ();
+				sVDV.Points.AddRange (s.vdvQueue);
+				rawModel.InvalidatePlot (true);
+				specModel.InvalidatePlot (true);
+				vdvModel.InvalidatePlot (true);
+			});
+		}
+
+		public override bool OnCreateOptionsMenu (IMenu menu)
+		{
+			MenuInflater.Inflate (Resource.Menu.menu, menu);
+			return true;
+		}
+
+		public override bool OnOptionsItemSelected (IMenuItem item)
+		{
+			switch (item.ItemId) {
+			case Resource.Id.id_calibration:
+				new CalibrationFragment ().Show (FragmentManager, "calibration");
+				return true;
+			case Resource.Id.id_menu_hist:
+				HistoricalFragment.newInstance ().Show (FragmentManager, "historical");
+				return true;
+			case Resource.Id.id_save_route:
+				new SaveToVDVDbase ().Show (FragmentManager, "saveroute");
+				return true;
+			}
+			return base.OnOptionsItemSelected (item);
+		}
+
+		public void OnDismiss (IDialogInterface dialog)
+		{
+			Log.Debug (tag, "dialog dismissed");
+		}
+
+		protected override void OnDestroy ()
+		{
+			chartTimer.Stop ();
+			chartTimer.Elapsed -= OnChartTimedEvent;
+			chartTimer.Dispose ();
+			MyApp.MyAppServiceConnection.Binder.GetService ().unRegisterAccListener ();
+			UnbindService (MyApp.MyAppServiceConnection);
+			StopService (new Intent (this, typeof(MySensorService)));
+			MyApp.dbconn?.closeTable ();
+			base.OnDestroy ();
+		}
+	}
+
 	/// <summary>
 	/// Binder that carries a direct reference to the service instance.
 	/// </summary>
@@ -36,6 +182,25 @@ namespace nsMotionSensor
 		public MySensorService GetService ()
 		{
 			return service;
+		}
+	}
+
+	/// <summary>
+	/// Keeps the binder that the service hands over, so the dialogs can reach the service.
+	/// </summary>
+	public class ServiceConnection : Java.Lang.Object, IServiceConnection
+	{
+		public ServiceBinder Binder { get; private set; }
+
+		public void OnServiceConnected (ComponentName name, IBinder service)
+		{
+			Binder = (ServiceBinder)service;
+			Binder.IsBound = true;
+		}
+
+		public void OnServiceDisconnected (ComponentName name)
+		{
+			Binder.IsBound = false;
 		}
 	}
 

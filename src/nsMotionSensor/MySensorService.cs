@@ -81,7 +81,7 @@ namespace nsMotionSensor
                                                     .SetContentIntent(pendingIntent)
                                                     .SetContentTitle("Motion Sensor")
                                                     .SetContentText("sensor service running")
-                                                    .SetSmallIcon(Resource.Drawable.ic_timer)
+                                                    .SetSmallIcon(Resource.Drawable.ic_stat)
                                                     .Build();
             // Running in the foreground with a notification keeps the service alive in the
             // background; 64 is the notification ID.
@@ -259,7 +259,7 @@ namespace nsMotionSensor
                 // each slice spans about one window rather than one timer tick.
                 if (mClock.ElapsedMilliseconds > upTime)
                 {
-                    double avdt = nsIso2631.Iso2631.fVDV_opt1(amp, fs);
+                    double avdt = VibrationIso2631.Iso2631.fVDV_opt1(amp, fs);
                     VdvSum += avdt;
                     // Adds the elapsed slice in minutes, e.g. 5120 ms adds about 0.085 min.
                     vdvUpTime += mClock.ElapsedMilliseconds / 60000.0;   // unit in minutes
@@ -280,7 +280,7 @@ namespace nsMotionSensor
         }
 
         /// <summary>
-        /// Despite its name, this method applies no window; it only copies the values.
+        /// Copies the samples with the periodic Hann window applied.
         /// </summary>
         public void copyAsArrayWithHanning(ref double[] re, ConcurrentQueue<double> list)
         {
@@ -289,7 +289,7 @@ namespace nsMotionSensor
             // it.
             foreach (double val in list)
             {
-                re[i] = val;
+                re[i] = val * MyMath.fhanning(i, MyApp.Nfft);
                 i++;
             }
         }

@@ -30,17 +30,17 @@ namespace nsMotionSensor
 		{
 
 			Dialog.SetTitle ("Save VDV");
-			mView = inflater.Inflate (Resource.Layout.dialog_save_vdv, container, false);
-			add = mView.FindViewById<Button> (Resource.Id.buttonAdd);
+			mView = inflater.Inflate (Resource.Layout.SaveToDBLayout, container, false);
+			add = mView.FindViewById<Button> (Resource.Id.addbutton);
 			add.Click += addButtonOnClick;
-			del = mView.FindViewById<Button> (Resource.Id.buttonDel);
+			del = mView.FindViewById<Button> (Resource.Id.delbutton);
 			del.Click += delButtonOnClick;
-			save = mView.FindViewById<Button> (Resource.Id.buttonSave);
+			save = mView.FindViewById<Button> (Resource.Id.savebutton);
 			save.Click += saveButtonOnClick;
-			rename = mView.FindViewById<Button> (Resource.Id.buttonRename);
+			rename = mView.FindViewById<Button> (Resource.Id.renamebutton);
 			rename.Click += renameButtonOnClick;
 
-			mSpinnerForRoutes = mView.FindViewById<Spinner> (Resource.Id.spinner_route);
+			mSpinnerForRoutes = mView.FindViewById<Spinner> (Resource.Id.routespinner);
 			populateRouteSpinner ();
 
 			return mView;
@@ -49,7 +49,7 @@ namespace nsMotionSensor
 		void saveButtonOnClick (object sender, EventArgs e)
 		{
 			MySensorService msensor = MyApp.MyAppServiceConnection.Binder.GetService ();
-			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.spinner_route);
+			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.routespinner);
 			// With no routes the spinner is empty and SelectedItem would be null, so saving does
 			// nothing and the dialog stays open.
 			if (spinner_routes != null && spinner_routes.Count > 0){
@@ -67,8 +67,8 @@ namespace nsMotionSensor
 
 		void addButtonOnClick (object sender, EventArgs e)
 		{
-			EditText editText_route_name = mView.FindViewById<EditText> (Resource.Id.editText_route_name);
-			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.spinner_route);
+			EditText editText_route_name = mView.FindViewById<EditText> (Resource.Id.edit_route_add);
+			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.routespinner);
 
 			// An empty name adds nothing; case matters in the duplicate check, so "A" and "a" are
 			// distinct routes.
@@ -95,7 +95,7 @@ namespace nsMotionSensor
 		}
 		void delButtonOnClick (object sender, EventArgs e)
 		{
-			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.spinner_route);
+			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.routespinner);
 			if (spinner_routes != null && spinner_routes.Count > 0) {
 				string rName = spinner_routes.SelectedItem.ToString ();
 				MyApp.dbconn.DelRouteByName (rName);
@@ -105,8 +105,8 @@ namespace nsMotionSensor
 		}
 		void renameButtonOnClick (object sender, EventArgs e)
 		{
-			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.spinner_route);
-			EditText editText_route_name = mView.FindViewById<EditText> (Resource.Id.editText_route_name);
+			Spinner spinner_routes = mView.FindViewById<Spinner>(Resource.Id.routespinner);
+			EditText editText_route_name = mView.FindViewById<EditText> (Resource.Id.edit_route_add);
 			if (spinner_routes != null && spinner_routes.Count > 0 && editText_route_name.Text.Length > 0) {
 				string newName = editText_route_name.Text;
 				string oldName = spinner_routes.SelectedItem.ToString ();
@@ -123,7 +123,7 @@ namespace nsMotionSensor
 			// The list is rebuilt from the database after every add, delete or rename, so the
 			// spinner shows stored names rather than local edits.
 			mRouteList = MyApp.dbconn.QueryAllUniqueRouteName ();
-			var spinnerArrayAdapter = new ArrayAdapter (Activity, Resource.Layout.route_spinner, Resource.Id.textviewSpinner, mRouteList);
+			var spinnerArrayAdapter = new ArrayAdapter (Activity, Resource.Layout.spinnerrow, Resource.Id.dropdown_textview, mRouteList);
 			mSpinnerForRoutes.Adapter = spinnerArrayAdapter;
 			// Selecting the last entry makes a newly added route current when the query returns it
 			// last.
