@@ -81,5 +81,63 @@ namespace Tests
 			Assert.Contains ("notification: Motion Sensor", screen);
 			Assert.Equal ("1024", Chart (screen, "Linear Acceleration").Groups [1].Value);
 		}
+
+		[Fact]
+		public void CalibrationStoresThePeakNoise ()
+		{
+			Start ().PlaySensor (Csv (3.3, 0.5, 30));
+			phone.Menu ("id_calibration");
+			phone.Click ("startbutton");
+			Until (() => MyApp.noise > 0.3 && Service.VdvSum > 0);
+			phone.Click ("startbutton");
+			float saved = MyApp.noise;
+			Assert.Equal (0, Service.VdvSum);
+			Assert.DoesNotContain ("dialog:", phone.Screen ());
+
+			phone.Close ();
+			Start ().Menu ("id_calibration");
+			Assert.Equal (saved, MyApp.noise);
+			phone.Click ("resetbutton");
+			phone.Close ();
+			Start ();
+			Assert.Equal (0, MyApp.noise);
+		}
+
+		[Fact]
+		public void RoutesAreAddedRenamedDeletedAndSaved ()
+		{
+			Start ().Menu ("id_save_route");
+			phone.Click ("savebutton");
+			Assert.Contains ("dialog: Save VDV", phone.Screen ());
+			foreach (string name in new [] { "A", "A", "", "B" }) {
+				phone.Type ("edit_route_add", name);
+				phone.Click ("addbutton");
+			}
+			Assert.Contains ("routespinner Spinner [A, B*]", phone.Screen ());
+			phone.Type ("edit_route_add", "C");
+			phone.Click ("renamebutton");
+			Assert.Contains ("routespinner Spinner [A, C*]", phone.Screen ());
+			phone.Click ("delbutton");
+			Assert.Contains ("routespinner Spinner [A*]", phone.Screen ());
+
+			Service.VdvSum = 2.5;
+			phone.Click ("savebutton");
+			Assert.DoesNotContain ("dialog:", phone.Screen ());
+			Assert.Equal (new [] { null, 2.5.ToString () }, MyApp.dbconn.QueryVDVSumFromRoute ("A"));
+		}
+
+		[Fact]
+		public void HistoryChartsTheSavedTotalsOfTheRoutePicked ()
+		{
+			Start ().Menu ("id_menu_hist");
+			Assert.Contains ("\"Total VDV for Route\"; 0 points", phone.Screen ());
+			phone.Back ();
+			foreach (var (route, sum) in new (string, double?) [] { ("A", null), ("A", 1.5), ("B", null), ("B", 0.5), ("B", 0.75) })
+				MyApp.dbconn.AddRoute (new Route { RouteName = route, VDVSum = sum?.ToString () });
+			phone.Menu ("id_menu_hist");
+			Assert.Contains ("\"Total VDV for Route\"; 1 points, last (1, 1.5)", phone.Screen ());
+			phone.Select ("routespinner", 1);
+			Assert.Contains ("\"Total VDV for Route\"; 2 points, last (2, 0.75)", phone.Screen ());
+		}
 	}
 }

@@ -357,9 +357,10 @@ namespace nsMotionSensor
 
         public void resetVDV()
         {
-            // Reset holds the same lock as the sensor handler, but VdvSum is not cleared here.
+            // Reset holds the same lock as the sensor handler and clears the dose total too.
             lock (_syncLock)
             {
+                VdvSum = 0;
                 vdvUpTime = 0;
                 mClock.Reset();
                 // The queue is replaced rather than cleared, so readers holding the old reference
