@@ -139,5 +139,44 @@ namespace Tests
 			phone.Select ("routespinner", 1);
 			Assert.Contains ("\"Total VDV for Route\"; 2 points, last (2, 0.75)", phone.Screen ());
 		}
+
+		[Fact]
+		public void LongPressExportsTheVdvChart ()
+		{
+			Start ().PlaySensor (Csv (10, 1, 3));
+			Until (() => LastY ("VDV") > 0);
+			string screen;
+			lock (Phone.UiLock) {
+				phone.LongClick ("id_framelayout_vdv");
+				screen = phone.Screen ();
+			}
+			Assert.Contains ("toast: Data points save successfully", screen);
+			string file = Path.Combine (folder, "sdcard", "Download", "MotionSensor", "Vibrometer_");
+			var lines = File.ReadAllLines (file);
+			var chart = Chart (screen, "VDV");
+			Assert.Equal (int.Parse (chart.Groups [1].Value), lines.Length);
+			var last = lines [^1].Split (',').Select (double.Parse).ToArray ();
+			Assert.Equal (chart.Groups [2].Value + ", " + chart.Groups [3].Value, last [0].ToString ("g4") + ", " + last [1].ToString ("g4"));
+
+			File.Delete (file);
+			Directory.CreateDirectory (file);
+			phone.LongClick ("id_framelayout_vdv");
+			Assert.Contains ("toast: Java.IO.IOException: " + file, phone.Screen ());
+			Directory.Delete (Path.Combine (folder, "sdcard"), true);
+			phone.LongClick ("id_framelayout_vdv");
+			Assert.Contains ("toast: External storage not available", phone.Screen ());
+		}
+
+		[Fact]
+		public void VdvPointsComeBackInTimestampOrder ()
+		{
+			Directory.CreateDirectory (folder);
+			var db = new Database (Path.Combine (folder, "dbVDV"));
+			foreach (string time in new [] { "2016-07-31 9:00:02:000", "2016-07-31 9:00:01:000", "2016-07-31 9:00:03:000" })
+				db.AddVDVPoint (db, new VDVPoint { Datetimestamp = time });
+			Assert.Equal (new [] { "2016-07-31 9:00:01:000", "2016-07-31 9:00:02:000", "2016-07-31 9:00:03:000" },
+				db.QueryAllPoints ().Select (p => p.Datetimestamp));
+			db.closeTable ();
+		}
 	}
 }

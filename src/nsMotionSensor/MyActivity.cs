@@ -72,6 +72,10 @@ namespace nsMotionSensor
 			rawModel = addChart (Resource.Id.id_framelayout_raw, "Linear Acceleration", "Sample", "m/s^2", sRawx, sRawy, sRawz);
 			specModel = addChart (Resource.Id.id_framelayout_spec, "Spectrum", "Frequency, Hz", "m/s^2", sSpec);
 			vdvModel = addChart (Resource.Id.id_framelayout_vdv, "VDV", "Elapsed Time, Min", "VDV (m/s^1.75)", sVDV);
+			// A long press exports the VDV chart's points.
+			FindViewById (Resource.Id.id_framelayout_vdv).LongClick += (sender, e) => {
+				Toast.MakeText (this, new MyFile (this).SaveLineSeries (this, ref sVDV), ToastLength.Long).Show ();
+			};
 
 			chartTimer = new System.Timers.Timer (MyApp.chartUpdateTime);
 			chartTimer.Elapsed += OnChartTimedEvent;

@@ -41,9 +41,8 @@ namespace nsMotionSensor
         /// </summary>
         public Database(string path) : base(path, true)
         {
-            // Only the Route table is created here, so the VDVPoint queries depend on that table
-            // existing already.
             CreateTable<Route>();
+            CreateTable<VDVPoint>();
         }
 
         private readonly object _synclock = new object();
