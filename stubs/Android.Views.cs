@@ -123,10 +123,7 @@ namespace Android.Widget
 	{
 		public AdapterView (Context context) : base (context) { }
 
-		public class ItemSelectedEventArgs : EventArgs
-		{
-			public int Position { get; internal set; }
-		}
+		public class ItemSelectedEventArgs : EventArgs { }
 	}
 
 	public class Spinner : AdapterView
@@ -156,7 +153,7 @@ namespace Android.Widget
 			if (position < 0 || position >= Count)
 				throw new ArgumentOutOfRangeException (nameof (position), position, "the spinner has " + Count + " entries");
 			SelectedItemPosition = position;
-			ItemSelected?.Invoke (this, new ItemSelectedEventArgs { Position = position });
+			ItemSelected?.Invoke (this, new ItemSelectedEventArgs ());
 		}
 
 		// Each entry as its row shows it, the selected one marked with a star.
