@@ -36,6 +36,7 @@ namespace AndroidStandIn
 		internal Application Application;
 		internal Notification Notification;
 		Assembly app;
+		Type resource;
 		Activity activity;
 		OptionsMenu menu;
 		volatile bool closed;
@@ -56,6 +57,7 @@ namespace AndroidStandIn
 				app = appAssembly;
 				closed = false;
 				var types = app.GetTypes ();
+				resource = types.Single (t => t.Name == "Resource" && !t.IsNested);
 				Application = (Application)Activator.CreateInstance (types.Single (t => t.IsDefined (typeof (ApplicationAttribute))),
 					IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
 				Application.OnCreate ();
@@ -167,7 +169,7 @@ namespace AndroidStandIn
 		}
 
 		// Resources: the app's Resource class names the ids; its XML files are in the Resources folder beside it.
-		FieldInfo [] Fields (string kind) => app.GetTypes ().Single (t => t.Name == "Resource" && !t.IsNested).GetNestedType (kind).GetFields ();
+		FieldInfo [] Fields (string kind) => resource.GetNestedType (kind).GetFields ();
 
 		internal int ResId (string kind, string name) => (int?)Fields (kind).FirstOrDefault (f => f.Name == name)?.GetValue (null)
 			?? throw new InvalidOperationException ("no resource " + kind + "." + name);
