@@ -182,6 +182,9 @@ namespace Android.App
 			OnPause ();
 			OnDestroy ();
 		}
+
+		// The stand-in phone saves no instance state, so this is Dismiss.
+		public void DismissAllowingStateLoss () => Dismiss ();
 	}
 }
 

@@ -88,12 +88,16 @@ namespace MyFileSystemProcs
 				ff = new Java.IO.File (ff.ToString () + "/" + _baseOfFilename);
 				try {
 					BufferedWriter writer = new BufferedWriter (new FileWriter (ff));
-					// Writes one "X,Y" line per point, in series order.
-					for (int i = 0; i < s.Points.Count; i++) {
-						writer.Write (s.Points [i].X.ToString () + "," + s.Points [i].Y.ToString () + "\n");
+					try {
+						// Writes one "X,Y" line per point, in series order.
+						for (int i = 0; i < s.Points.Count; i++) {
+							writer.Write (s.Points [i].X.ToString () + "," + s.Points [i].Y.ToString () + "\n");
+						}
+						writer.Flush ();
+					} finally {
+						// Closed when a write fails too; an IOException from Close is caught below.
+						writer.Close ();
 					}
-					writer.Flush ();
-					writer.Close ();
 				} catch (Java.IO.IOException e) {
 					// Only IOException is caught. Its text is returned in place of the success
 					// message.

@@ -328,7 +328,8 @@ namespace nsMotionSensor
 			if (!IsStartButtonPressed) {
 				IsStartButtonPressed = true;
 				start.Text = "Stop";
-				lax.Clear ();
+				lock (lax)
+					lax.Clear ();
 				MyApp.noise = 0;
 			} else {
 				IsStartButtonPressed = false;
@@ -356,11 +357,14 @@ namespace nsMotionSensor
 			var curTime = watch.ElapsedMilliseconds * 1.667e-5;
 			// Takes the largest of the three axes, floored at 0 by getMax.
 			float tmpf = getMax (new double[]{ s.AccelX, s.AccelY, s.AccelZ });
-			lax.Add (new DataPoint (curTime, tmpf));
+			// The list is locked here, on the timer's thread, and where the UI thread clears or copies it.
+			lock (lax) {
+				lax.Add (new DataPoint (curTime, tmpf));
 
-			// Keeps the newest 150 samples, about 30 s at 200 ms per tick.
-			if (lax.Count > MyApp.calibChartPoints) {
-				lax.RemoveAt (0);
+				// Keeps the newest 150 samples, about 30 s at 200 ms per tick.
+				if (lax.Count > MyApp.calibChartPoints) {
+					lax.RemoveAt (0);
+				}
 			}
 
 			if (IsStartButtonPressed) {
@@ -371,7 +375,8 @@ namespace nsMotionSensor
 			Activity.RunOnUiThread (() => {
 				_samplingPeriodTextView.Text = s.getAvgSamplingTime ();
 				_noiseTextView.Text = "Noise = " + string.Format ("{0:f}", MyApp.noise);
-				updatePlot (lax.ToArray ());
+				lock (lax)
+					updatePlot (lax.ToArray ());
 			});
 		}
 
@@ -433,7 +438,7 @@ namespace nsMotionSensor
 		{
 			base.OnDestroy ();
 			MyUtils.util.logd (tag, "ondestroy fired");
-			Dismiss();
+			DismissAllowingStateLoss();
 		}
 
 		public override void OnDismiss (IDialogInterface dialog)
@@ -554,7 +559,7 @@ namespace nsMotionSensor
 		{
 			base.OnDestroy ();
 			MyUtils.util.logd (tag, "ondestroy fired");
-			Dismiss();
+			DismissAllowingStateLoss();
 		}
 
 		public override void OnDismiss (IDialogInterface dialog)

@@ -215,9 +215,13 @@ namespace nsMotionSensor
         // (avoid using) a concurrent bag
         private void OnfftTimedEvent(Object sender, ElapsedEventArgs e)
         {
-            // Each tick starts a new thread, so a slow FFT can overlap the next tick, and both
-            // then share the same buffers and mClock.
+            // Each tick starts a new thread; one that comes while the previous FFT still runs is
+            // skipped, so no two threads share the buffers and mClock.
             new Thread(new ThreadStart(() => {
+                if (!Monitor.TryEnter(_fftLock))
+                {
+                    return;
+                }
                 mClock.Start();
 
                 copyAsArrayWithHanning(ref rex, accelXQueue);
@@ -276,6 +280,7 @@ namespace nsMotionSensor
                     mClock.Stop();          // lower priority task stop mClock, 
                     mClock.Reset();
                 }
+                Monitor.Exit(_fftLock);
             })).Start();
         }
 
@@ -327,6 +332,7 @@ namespace nsMotionSensor
         }
 
         private static readonly object _syncLock = new object();
+        private readonly object _fftLock = new object();
         public void unRegisterAccListener()
         {
             if (timer_raw != null)          // dispose the main ui timer, must check timer at serice level.

@@ -135,7 +135,7 @@ namespace nsMotionSensor
 		{
 			base.OnDestroy ();
 			MyUtils.util.logd (tag, "ondestroy fired");
-			Dismiss ();
+			DismissAllowingStateLoss ();
 
 		}
 
