@@ -34,29 +34,29 @@ namespace VibrationIso2631
 		static double fHt (double f, double f3, double f4)
 		{
 			double a = Math.Sqrt ((f * f + f3 * f3) / (Math.Pow (f3, 2)));
-			double b = Math.Pow (f4, 4) * Math.Pow (Iso2631.Q4, 2);
-			double c = Math.Pow (f, 4) * Math.Pow (Iso2631.Q4, 2) + 
-			               Math.Pow (f, 2) * Math.Pow (f4, 2) * (1 - 2 * Math.Pow (Iso2631.Q4, 2)) + 
-				Math.Pow (f4, 4) * Math.Pow (Iso2631.Q4, 2);
+			double b = Math.Pow (f4, 4) * Math.Pow (Q4, 2);
+			double c = Math.Pow (f, 4) * Math.Pow (Q4, 2) + 
+			               Math.Pow (f, 2) * Math.Pow (f4, 2) * (1 - 2 * Math.Pow (Q4, 2)) + 
+				Math.Pow (f4, 4) * Math.Pow (Q4, 2);
 			// At f = 0, a = 1 and c equals b, so this transition term starts at unity gain.
 			return a * Math.Sqrt (b / c);
 		}
 
 		static double fHs (double f)
 		{
-			return Iso2631.Q6 * Math.Sqrt (
-				(Math.Pow (f, 4) * Iso2631.Q5 * Iso2631.Q5 - 2 * Iso2631.Q5 * Iso2631.Q5 * f * f * f5 * f5 + Math.Pow (f5, 4) * Iso2631.Q5 * Iso2631.Q5 + f * f * f5 * f5) /
-					(Math.Pow (f, 4) * Iso2631.Q6 * Iso2631.Q6 - 2 * Iso2631.Q6 * Iso2631.Q6 * f * f * f6 * f6 + f * f * f6 * f6 + Math.Pow (f6, 4) * Iso2631.Q6 * Iso2631.Q6)) / Iso2631.Q5;
+			return Q6 * Math.Sqrt (
+				(Math.Pow (f, 4) * Q5 * Q5 - 2 * Q5 * Q5 * f * f * f5 * f5 + Math.Pow (f5, 4) * Q5 * Q5 + f * f * f5 * f5) /
+					(Math.Pow (f, 4) * Q6 * Q6 - 2 * Q6 * Q6 * f * f * f6 * f6 + f * f * f6 * f6 + Math.Pow (f6, 4) * Q6 * Q6)) / Q5;
 		}
 
 		static double fHtwd (double f)
 		{
-			return Iso2631.fHt (f, Iso2631.f3wd, Iso2631.f4wd);
+			return fHt (f, f3wd, f4wd);
 		}
 
 		static double fHtwk (double f)
 		{
-			return Iso2631.fHt (f, Iso2631.f3wk, Iso2631.f4wk);
+			return fHt (f, f3wk, f4wk);
 		}
 
 		static double fWmax (double f)
@@ -72,7 +72,7 @@ namespace VibrationIso2631
 			double df = 1 / fs * spec.Length * 2;
 			foreach (var item in spec) {
 				// Each bin is weighted at its own frequency; the bin spacing is fs/Nfft.
-				double a = Iso2631.fWmax (idx * fs / (2 * spec.Length));
+				double a = fWmax (idx * fs / (2 * spec.Length));
 				// accum^4 always equals the running sum of the weighted fourth powers. Taking the
 				// fourth root at each step keeps the result in dose-value units.
 				accum = Math.Pow (
