@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 namespace VibrationIso2631
 {
@@ -78,7 +77,7 @@ namespace VibrationIso2631
 				accum = Math.Pow (
 					Math.Pow (accum, 4) + Math.Pow (item, 4) * df * Math.Pow (a, 4),
 					0.25);
-				Interlocked.Increment (ref idx);
+				idx++;
 			}
 			// A NaN anywhere in the sum is reported as a zero dose.
 			if (Double.IsNaN (accum)) {
