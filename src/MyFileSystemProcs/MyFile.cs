@@ -39,7 +39,7 @@ namespace MyFileSystemProcs
 						                  _ctx.GetString (Resource.String.ApplicationName));
 					MyUtils.util.logd (tag, "checking " + ff.ToString () + " for writing...");
 					// check if there is a directory
-					if ((ff.Exists () == false)) {
+					if (!ff.Exists ()) {
 						if (ff.Mkdirs ()) {
 							MyUtils.util.logd (tag, "file mkdir succes");
 							_file = ff;

@@ -45,7 +45,7 @@ namespace MyUtils
 		public static float fhanning (int i, int N)
 		{
 			// Periodic Hann window: 0 at i = 0 and 1 at i = N/2.
-			return 0.5f * (1f - (float)Math.Cos (2 * Math.PI * i / (N)));
+			return 0.5f * (1f - (float)Math.Cos (2 * Math.PI * i / N));
 		}
 	}
 

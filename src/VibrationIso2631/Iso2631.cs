@@ -32,7 +32,7 @@ namespace VibrationIso2631
 
 		static double fHt (double f, double f3, double f4)
 		{
-			double a = Math.Sqrt ((f * f + f3 * f3) / (Math.Pow (f3, 2)));
+			double a = Math.Sqrt ((f * f + f3 * f3) / Math.Pow (f3, 2));
 			double b = Math.Pow (f4, 4) * Math.Pow (Q4, 2);
 			double c = Math.Pow (f, 4) * Math.Pow (Q4, 2) + 
 			               Math.Pow (f, 2) * Math.Pow (f4, 2) * (1 - 2 * Math.Pow (Q4, 2)) + 

@@ -56,7 +56,7 @@ namespace nsMotionSensor
 			chartUpdateTime_raw = 200;
 			chartUpdateTime_calib = 25;
 			// 1 << 10 = 1024 points per FFT.
-			Nfft = (int)1 << logN;
+			Nfft = 1 << logN;
 			ChartPoints = 300;
 			calibChartPoints = 150;
 			// Starting noise value, used until calibration replaces it.

@@ -252,7 +252,7 @@ namespace nsMotionSensor
                 for (int i = 0; i < n2; i++)
                 {
                     // Bin spacing is fs/Nfft, e.g. 200 Hz / 1024 gives about 0.195 Hz per bin.
-                    double freq = i * fs / (MyApp.Nfft);
+                    double freq = i * fs / MyApp.Nfft;
                     // The 2/Nfft factor scales the FFT output to single-sided amplitude; the three
                     // axes are combined into one magnitude per bin.
                     amp[i] = 2.0 / MyApp.Nfft * MyMath.Mag(new double[] { rex[i], rey[i], rez[i], imx[i], imy[i], imz[i] });
