@@ -471,9 +471,7 @@ namespace nsMotionSensor
 
 		public static HistoricalFragment newInstance ()
 		{
-			HistoricalFragment fragment = new HistoricalFragment ();
-			Bundle args = new Bundle ();
-			return fragment;
+			return new HistoricalFragment ();
 		}
 
 		public override void OnCreate (Bundle savedInstanceState)
